@@ -97,18 +97,12 @@ class Program
 
         foreach (var sensor in hardware.Sensors)
         {
-            float? value = null;
-            if (sensor.Value.HasValue)
-            {
-                value = sensor.Value.Value;
-            }
-
             records.Add(new SensorRecord
             {
                 id = sensor.Identifier.ToString(),
                 name = sensor.Name ?? "",
                 type = sensor.SensorType.ToString(),
-                value = value,
+                value = sensor.Value,
                 hardware_name = hardware.Name ?? "",
                 hardware_type = hardware.HardwareType.ToString()
             });
